@@ -13,6 +13,7 @@ public class Pari : MySceneScript {
 	
 	private bool blocked = false;
 	private Sequence GoalSeq;
+	private Sequence HelpSeq;
 	private int title_num;
 	private int prev_task_num;
 	private int prev_n;
@@ -121,8 +122,11 @@ public class Pari : MySceneScript {
 		ud.data = "disabled";
 		
 		// The help button stays disabled for about 10.5 seconds. When it fades back in, a "no
-		// answer" prompt plays, unless the round is already won.
+		// answer" prompt plays, unless the round is already won. The previous round's timer is
+		// killed first, so it cannot enable help early in this round.
+		HelpSeq.Kill();
 		Sequence sd = DOTween.Sequence().OnComplete(()=> { ud.data = null; if (!blocked) PlayAudioFile("net_otveta" + UnityEngine.Random.Range(0,2)); });
+		HelpSeq = sd;
 		sd.Append(o.GetComponent<Image>().DOFade(0f, 0f));
 		sd.AppendInterval(10f);
 		sd.Append(o.GetComponent<Image>().DOFade(1f, 0.5f));

@@ -6,11 +6,11 @@ using System.Linq;
 using System.Text.Json;
 
 public class JSONObject {
-	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
+	enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
-	public Type type = Type.OBJECT;
+	Type type = Type.OBJECT;
 	public List<JSONObject> list = new List<JSONObject>();
-	public List<string> keys = new List<string>();
+	List<string> keys = new List<string>();
 	public string str;
 	public long i;
 	public float n;
@@ -80,7 +80,7 @@ public class JSONObject {
 		return k < 0 ? null : list[k];
 	}
 
-	public void AddField(string name, JSONObject obj) {
+	void AddField(string name, JSONObject obj) {
 		keys.Add(name);
 		list.Add(obj);
 	}
@@ -97,7 +97,7 @@ public class JSONObject {
 		AddField(name, Of(val));
 	}
 
-	public void SetField(string name, JSONObject obj) {
+	void SetField(string name, JSONObject obj) {
 		int k = keys.IndexOf(name);
 		if (k < 0) {
 			AddField(name, obj);

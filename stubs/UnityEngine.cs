@@ -18,8 +18,8 @@ namespace UnityEngine {
 	public static class Engine {
 		public static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		public static string scene;
-		public static double time;
-		public static int frame;
+		internal static double time;
+		internal static int frame;
 		internal static List<Transform> roots = new List<Transform>();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Routine> routines = new List<Routine>();

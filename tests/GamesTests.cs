@@ -129,6 +129,18 @@ public class GamesTests : Session {
 
 	[Theory]
 	[InlineData("Lishnee")]
+	[InlineData("Pari")]
+	public void HelpIsRefusedAgainWhenTheNextTaskStarts(string scene) {
+		Engine.Load(scene);
+		Do("wait 1", "click " + Answer(), "wait 4");
+		string again = Do("wait 6", "click help", "wait 0.3");
+		Assert.DoesNotContain("vot_otvet", again);
+		Assert.DoesNotContain("net_otveta", again);
+		Assert.Equal(0, Get<Image>("help").color.a);
+	}
+
+	[Theory]
+	[InlineData("Lishnee")]
 	[InlineData("Cepochki")]
 	[InlineData("Cepochki1")]
 	[InlineData("Pari")]

@@ -27,7 +27,7 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 	/// </summary>
 	private const int AppodealBanner = 8;
 
-	private BannerView bannerView;
+	private static BannerView bannerView;
 	private InterstitialAd interstitial;
 	private AudioSource audio;
 	private bool fail_interstitial, fail_video;
@@ -117,6 +117,7 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 		} else{
 			Debug.Log("Error: " + www.error);
 		}
+		www.Dispose();
 	}
 
 
@@ -155,8 +156,8 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 			bannerView.Show();
 		}
 
-		// The flag lets HandleInterstitialLoaded also show the ad once it loads, alongside the
-		// polling coroutine.
+		// The flag lets HandleInterstitialLoaded or the polling coroutine, whichever comes first,
+		// show the ad once it loads.
 		if(json.GetField("interstitial").GetField("enabled").b && appAdCounterLimit==1) {
 			adMobID2 = json.GetField("interstitial").GetField("adMobId").str;
 			showAdmobInterstitial = true;
@@ -290,6 +291,10 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 
     	Debug.Log("adUnitId: " + adUnitId);
 
+		// The banner outlives the menu scene; the one from an earlier menu start is destroyed first.
+		if(bannerView != null) {
+			bannerView.Destroy();
+		}
 		bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
 		
 		// Called when an ad request has successfully loaded.
@@ -369,12 +374,15 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 
     IEnumerator GoogleShowAdWhenReady(InterstitialAd interstitial) {
     	Debug.Log("call GoogleShowAdWhenReady");
-	   // Polls once per frame until the interstitial reports loaded; if it never loads, this loop
-	   // never ends.
-	   while (!interstitial.IsLoaded()) {
+	   // Polls once per frame until the interstitial reports loaded or HandleInterstitialLoaded has
+	   // shown it; if it never loads, this loop never ends.
+	   while (showAdmobInterstitial && !interstitial.IsLoaded()) {
 	     yield return null;
 	   }
-	   interstitial.Show();
+	   if(showAdmobInterstitial) {
+	     showAdmobInterstitial = false;
+	     interstitial.Show();
+	   }
  	}
 
 
@@ -427,6 +435,7 @@ public class Menu : MonoBehaviour, IBannerAdListener, IInterstitialAdListener, I
 	{
 		MonoBehaviour.print("HandleInterstitialLoaded event received.");
 		if(showAdmobInterstitial) {
+			showAdmobInterstitial = false;
 			ShowInterstitial();
 		}
 	}

@@ -54,6 +54,10 @@ namespace GoogleMobileAds.Api {
 		public void Show() {
 			Debug.Log("AdMob banner shown: " + adUnitId);
 		}
+
+		public void Destroy() {
+			Debug.Log("AdMob banner destroyed: " + adUnitId);
+		}
 	}
 
 	public class InterstitialAd {

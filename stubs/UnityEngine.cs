@@ -390,7 +390,7 @@ namespace UnityEngine {
 	}
 
 	// A real HTTP GET; it ends before the constructor returns.
-	public class WWW {
+	public class WWW : IDisposable {
 		static HttpClient client = new HttpClient();
 		public string text = string.Empty;
 		public string error;
@@ -403,6 +403,10 @@ namespace UnityEngine {
 			} catch (Exception e) {
 				error = e.GetBaseException().Message;
 			}
+		}
+
+		// The answer is read whole in the constructor: nothing is left open.
+		public void Dispose() {
 		}
 	}
 

@@ -222,8 +222,8 @@ public class Lishnee : MySceneScript {
 	IEnumerator RestartBy(float sec) {
 		Debug.Log("call RestartBy: " + sec);
 		yield return new WaitForSeconds(sec);
-		// Post-increment compares the old index: with 5 tasks, index 4 moves to 5, fails the check
-		// 4 > 3 only when old value exceeds Count-2, then resets to 0.
+		// Post-increment compares the old index, so after the last task (index Count-1) the first
+		// one comes again.
 		if(task_num++ > cfg.GetField("tasks").Count-2) {
 			task_num = 0;
 		}

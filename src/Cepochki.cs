@@ -256,8 +256,8 @@ public class Cepochki : MySceneScript {
 			// name; names shorter than two characters throw.
 			string word = cfg.GetField("size_str").list[(int)objJson.GetField("scale").n].str + "_" + cfg.GetField("items").list[(int)objJson.GetField("image").n].str.Substring(2);
 			StopCoroutine(playcoroutine);
-			ArrayList letters = new ArrayList(2) {"crystal", "Cepochki/good1", "Cepochki/" + word};
-			playcoroutine = PlaySoundList(letters, 0.5f, RestartBy(1.0f));
+			ArrayList sounds = new ArrayList(2) {"crystal", "Cepochki/good1", "Cepochki/" + word};
+			playcoroutine = PlaySoundList(sounds, 0.5f, RestartBy(1.0f));
 			StartCoroutine(playcoroutine);
 		} else { // bad answer
 			int mode = 0;

@@ -60,11 +60,11 @@ public class Cepochki1 : MySceneScript {
 
 		GameObject go = new GameObject();
 		UserData u = go.AddComponent<UserData>();
-		Texture2D prefab = Resources.Load<Texture2D>(path+img);
+		Texture2D texture = Resources.Load<Texture2D>(path+img);
 		Image im = go.AddComponent<Image>();
-		im.sprite = Sprite.Create(prefab, new Rect(0, 0, prefab.width, prefab.height), new Vector2(0.5f, 0.5f));
+		im.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		RectTransform rt = go.GetComponent<RectTransform>();
-		rt.sizeDelta = new Vector2(prefab.width, prefab.height);
+		rt.sizeDelta = new Vector2(texture.width, texture.height);
 		go.transform.localScale = new Vector2 (scale, scale);
 		go.transform.SetParent(oGo.transform, false);
 

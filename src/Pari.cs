@@ -79,24 +79,24 @@ public class Pari : MySceneScript {
 		// out of this frame's hierarchy.
 		o.transform.DetachChildren();
 		
-		GameObject order = new GameObject();
-		UserData ud = order.AddComponent<UserData>();
-		Texture2D order_skin = Resources.Load<Texture2D> (filepath+imgname);
+		GameObject icon = new GameObject();
+		UserData ud = icon.AddComponent<UserData>();
+		Texture2D icon_skin = Resources.Load<Texture2D> (filepath+imgname);
 		
-		Image iconImage = order.AddComponent<Image>();
-		iconImage.sprite = Sprite.Create (order_skin, new Rect (0, 0, order_skin.width, order_skin.height), new Vector2 (0.5f, 0.5f));
-		RectTransform recTrans = order.GetComponent<RectTransform>();
+		Image iconImage = icon.AddComponent<Image>();
+		iconImage.sprite = Sprite.Create (icon_skin, new Rect (0, 0, icon_skin.width, icon_skin.height), new Vector2 (0.5f, 0.5f));
+		RectTransform recTrans = icon.GetComponent<RectTransform>();
 		
-		recTrans.sizeDelta = new Vector2 (order_skin.width, order_skin.height);
+		recTrans.sizeDelta = new Vector2 (icon_skin.width, icon_skin.height);
 		recTrans.localScale = new Vector2 (scale, scale);
-		order.transform.SetParent (o.transform, false);
+		icon.transform.SetParent (o.transform, false);
 		
 		ud.json = json;
 		// The card holds the same JSON object as its picture, so onAnswerClick reads the flag from
 		// the clicked card.
 		o.GetComponent<UserData>().json = json;
 		
-		return order;
+		return icon;
 	}	
 	
 	IEnumerator PlayTitle () {
